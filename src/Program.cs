@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+
+namespace ZeilenFicker
+{
+    class Program
+    {
+        private static string path;
+        private static ulong Files = 0;
+        private static ulong Lines = 0;
+
+        static void Main(string[] args)
+        {
+            Console.Title = "LineCounter";
+            path = Environment.CurrentDirectory;
+            // The log is only ever appended to, so an old log is removed first to keep one run per
+            // file.
+            if (File.Exists(path + "\\log.txt")) File.Delete(path + "\\log.txt");
+            Console.WriteLine("Path: " + path);
+            l("Path: " + path);
+            RekursivReader(path);
+            Console.WriteLine();
+            l();
+            // The "0,0" format pads to at least two digits and groups thousands per culture: 5
+            // prints "05", 1234567 prints "1,234,567".
+            l("Files: " + string.Format("{0:0,0}", Files));
+            l("Lines: " + string.Format("{0:0,0}", Lines));
+            l();
+            Console.WriteLine("Files: " + string.Format("{0:0,0}", Files));
+            Console.WriteLine("Lines: " + string.Format("{0:0,0}", Lines));
+            Console.ReadLine();
+        }
+
+        static void RekursivReader(string p)
+        {
+            // Subfolders are walked before this folder's files, so deeper files are listed first.
+            foreach (string s in Directory.GetDirectories(p)) RekursivReader(s);
+            foreach (string g in Directory.GetFiles(p)) LineReader(g);
+        }
+
+        static void LineReader(string f)
+        {
+            Console.WriteLine("[-] " + f.Replace(path, ""));
+            l("[-] " + f.Replace(path, ""));
+            long line = 0;
+            // The extension match is case-sensitive, so ".CPP" is not counted. Unmatched files get
+            // only the "[-]" line.
+            switch (Path.GetExtension(f))
+            {
+                case ".txt":
+                case ".h":
+                case ".cpp":
+                case ".php":
+                case ".css":
+                case ".html":
+                case ".js":
+                case ".c":
+                case ".fx":
+                    Console.Write("[*] " + f.Replace(path, ""));
+                    Files++;
+                    try
+                    {
+
+                        using (StreamReader r = new StreamReader(f))
+                        {
+                            // Peek returns -1 at end of stream, so an empty file counts 0 lines.
+                            while (r.Peek() > -1)
+                            {
+                                r.ReadLine();
+                                Lines++;
+                                line++;
+                            }
+                        }
+                    }
+                    catch (Exception) { Console.WriteLine(" # Schwuchtel"); l("[*] " + f.Replace(path, "") + " # Schwuchtel"); }
+                    Console.WriteLine(" # " + line);
+                    l("[*] " + f.Replace(path, "") + " # " + line);
+                    break;
+            }
+        }
+
+        private static void l(string s = null)
+        {
+            // The log is reopened in append mode for every line.
+            using (StreamWriter w = new StreamWriter(path + "\\log.txt", true))
+            {
+                w.WriteLine(s);
+            }
+        }
+    }
+}
