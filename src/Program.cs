@@ -15,7 +15,7 @@ namespace ZeilenFicker
             path = Environment.CurrentDirectory;
             // The log is only ever appended to, so an old log is removed first to keep one run per
             // file.
-            if (File.Exists(path + "\\log.txt")) File.Delete(path + "\\log.txt");
+            if (File.Exists(Path.Combine(path, "log.txt"))) File.Delete(Path.Combine(path, "log.txt"));
             Console.WriteLine("Path: " + path);
             l("Path: " + path);
             RekursivReader(path);
@@ -82,7 +82,7 @@ namespace ZeilenFicker
         private static void l(string s = null)
         {
             // The log is reopened in append mode for every line.
-            using (StreamWriter w = new StreamWriter(path + "\\log.txt", true))
+            using (StreamWriter w = new StreamWriter(Path.Combine(path, "log.txt"), true))
             {
                 w.WriteLine(s);
             }
