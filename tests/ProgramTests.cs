@@ -1,0 +1,77 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZeilenFicker.Tests
+{
+    public class ProgramTests
+    {
+        private readonly string dir = Directory.CreateTempSubdirectory().FullName;
+
+        private void Write(string name, string text) => File.WriteAllText(Path.Combine(dir, name), text);
+
+        // Starts the built program in the folder as its user does, standard input closed so that
+        // the last ReadLine returns.
+        private string Run()
+        {
+            var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"))
+            { WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                p.StandardInput.Close();
+                return p.StandardOutput.ReadToEnd();
+            }
+        }
+
+        // The walk counts its own log.txt too, with the lines the log held when it was read.
+        private static ulong LogCount(string output) =>
+            ulong.Parse(Regex.Match(output, @"\[\*\] /log\.txt # (\d+)").Groups[1].Value);
+
+        [Fact]
+        public void CountsListedFilesSubfoldersFirst()
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            Write("sub/a.c", "1\n2\n3\n");
+            Write("sub/e.h", "");
+            Write("sub/z.cs", "1\n");
+            Write("sub/U.CPP", "1\n");
+            Write("m.txt", "1\n");
+
+            string output = Run();
+
+            Assert.Contains("[*] /sub/a.c # 3\n", output);
+            Assert.Contains("[*] /sub/e.h # 0\n", output);
+            Assert.Contains("[*] /m.txt # 1\n", output);
+            // An unlisted file's "[-]" line is followed by the next file's.
+            Assert.Matches(@"\[-\] /sub/z\.cs\n\[-\] ", output);
+            Assert.Matches(@"\[-\] /sub/U\.CPP\n\[-\] ", output);
+            Assert.True(output.LastIndexOf("[-] /sub/") < output.IndexOf("[-] /m.txt"));
+            Assert.Contains($"\nFiles: 04\nLines: {4 + LogCount(output):0,0}\n", output);
+        }
+
+        [Fact]
+        public void MarksUnreadableFileAndGoesOn()
+        {
+            File.CreateSymbolicLink(Path.Combine(dir, "x.c"), Path.Combine(dir, "missing"));
+
+            string output = Run();
+
+            Assert.Contains("[*] /x.c # Schwuchtel\n", output);
+            Assert.Contains($"\nFiles: 02\nLines: {LogCount(output):0,0}\n", output);
+        }
+
+        [Fact]
+        public void ReplacesOldLogInCountedFolder()
+        {
+            Write("log.txt", "old\ntext\n");
+            Write("a.c", "1\n");
+
+            string output = Run();
+
+            // The log holds the console's report, closed by one more empty line.
+            Assert.Equal(output + "\n", File.ReadAllText(Path.Combine(dir, "log.txt")));
+        }
+    }
+}
