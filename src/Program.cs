@@ -42,6 +42,8 @@ namespace ZeilenFicker
         {
             Console.WriteLine("[-] " + f.Replace(path, ""));
             l("[-] " + f.Replace(path, ""));
+            // The log being written is the program's own report: listed, not counted.
+            if (f == Path.Combine(path, "log.txt")) return;
             long line = 0;
             // The extension match is case-sensitive, so ".CPP" is not counted. Unmatched files get
             // only the "[-]" line.

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ZeilenFicker.Tests
@@ -25,10 +24,6 @@ namespace ZeilenFicker.Tests
             }
         }
 
-        // The walk counts its own log.txt too, with the lines the log held when it was read.
-        private static ulong LogCount(string output) =>
-            ulong.Parse(Regex.Match(output, @"\[\*\] /log\.txt # (\d+)").Groups[1].Value);
-
         [Fact]
         public void CountsListedFilesSubfoldersFirst()
         {
@@ -48,7 +43,8 @@ namespace ZeilenFicker.Tests
             Assert.Matches(@"\[-\] /sub/z\.cs\n\[-\] ", output);
             Assert.Matches(@"\[-\] /sub/U\.CPP\n\[-\] ", output);
             Assert.True(output.LastIndexOf("[-] /sub/") < output.IndexOf("[-] /m.txt"));
-            Assert.Contains($"\nFiles: 04\nLines: {4 + LogCount(output):0,0}\n", output);
+            // The log being written is listed but not counted.
+            Assert.Contains("\nFiles: 03\nLines: 04\n", output);
         }
 
         [Fact]
@@ -59,7 +55,7 @@ namespace ZeilenFicker.Tests
             string output = Run();
 
             Assert.Contains("[*] /x.c # Schwuchtel\n", output);
-            Assert.Contains($"\nFiles: 02\nLines: {LogCount(output):0,0}\n", output);
+            Assert.Contains("\nFiles: 01\nLines: 00\n", output);
         }
 
         [Fact]
