@@ -33,9 +33,14 @@ namespace ZeilenFicker
 
         static void RekursivReader(string p)
         {
-            // Subfolders are walked before this folder's files, so deeper files are listed first.
-            foreach (string s in Directory.GetDirectories(p)) RekursivReader(s);
-            foreach (string g in Directory.GetFiles(p)) LineReader(g);
+            // Subfolders are walked before this folder's files, so deeper files are listed first. A
+            // folder that can't be listed is marked and the walk goes on.
+            try
+            {
+                foreach (string s in Directory.GetDirectories(p)) RekursivReader(s);
+                foreach (string g in Directory.GetFiles(p)) LineReader(g);
+            }
+            catch (Exception) { Console.WriteLine("[-] " + p.Replace(path, "") + " # Schwuchtel"); l("[-] " + p.Replace(path, "") + " # Schwuchtel"); }
         }
 
         static void LineReader(string f)

@@ -17,6 +17,9 @@ namespace ZeilenFicker.Tests
         {
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"))
             { WorkingDirectory = dir, RedirectStandardInput = true, RedirectStandardOutput = true };
+            // Root reads past file modes, so there the program starts without that right, as a user's does.
+            if (Environment.IsPrivilegedProcess)
+                (info.FileName, info.Arguments) = ("setpriv", "--bounding-set=-dac_override,-dac_read_search dotnet " + info.Arguments);
             using (Process p = Process.Start(info))
             {
                 p.StandardInput.Close();
@@ -51,10 +54,12 @@ namespace ZeilenFicker.Tests
         public void MarksUnreadableFileAndGoesOn()
         {
             File.CreateSymbolicLink(Path.Combine(dir, "x.c"), Path.Combine(dir, "missing"));
+            Directory.CreateDirectory(Path.Combine(dir, "locked"), UnixFileMode.None);
 
             string output = Run();
 
             Assert.Contains("[*] /x.c # Schwuchtel\n", output);
+            Assert.Contains("[-] /locked # Schwuchtel\n", output);
             Assert.Contains("\nFiles: 01\nLines: 00\n", output);
         }
 
