@@ -79,7 +79,7 @@ namespace ZeilenFicker
                             }
                         }
                     }
-                    catch (Exception) { Console.WriteLine(" # Schwuchtel"); l("[*] " + f.Replace(path, "") + " # Schwuchtel"); }
+                    catch (Exception) { Lines -= (ulong)line; Console.WriteLine(" # Schwuchtel"); l("[*] " + f.Replace(path, "") + " # Schwuchtel"); return; }
                     Console.WriteLine(" # " + line);
                     l("[*] " + f.Replace(path, "") + " # " + line);
                     break;
