@@ -17,15 +17,15 @@ namespace ZeilenFicker
             // file.
             if (File.Exists(Path.Combine(path, "log.txt"))) File.Delete(Path.Combine(path, "log.txt"));
             Console.WriteLine("Path: " + path);
-            l("Path: " + path);
+            Log("Path: " + path);
             RekursivReader(path);
             Console.WriteLine();
-            l();
+            Log();
             // The "0,0" format pads to at least two digits and groups thousands per culture: 5
             // prints "05", 1234567 prints "1,234,567".
-            l("Files: " + string.Format("{0:0,0}", Files));
-            l("Lines: " + string.Format("{0:0,0}", Lines));
-            l();
+            Log("Files: " + string.Format("{0:0,0}", Files));
+            Log("Lines: " + string.Format("{0:0,0}", Lines));
+            Log();
             Console.WriteLine("Files: " + string.Format("{0:0,0}", Files));
             Console.WriteLine("Lines: " + string.Format("{0:0,0}", Lines));
             Console.ReadLine();
@@ -40,13 +40,13 @@ namespace ZeilenFicker
                 foreach (string s in Directory.GetDirectories(p)) RekursivReader(s);
                 foreach (string g in Directory.GetFiles(p)) LineReader(g);
             }
-            catch (Exception) { Console.WriteLine("[-] " + p.Replace(path, "") + " # Schwuchtel"); l("[-] " + p.Replace(path, "") + " # Schwuchtel"); }
+            catch (Exception) { Console.WriteLine("[-] " + p.Replace(path, "") + " # Schwuchtel"); Log("[-] " + p.Replace(path, "") + " # Schwuchtel"); }
         }
 
         static void LineReader(string f)
         {
             Console.WriteLine("[-] " + f.Replace(path, ""));
-            l("[-] " + f.Replace(path, ""));
+            Log("[-] " + f.Replace(path, ""));
             // The log being written is the program's own report: listed, not counted.
             if (f == Path.Combine(path, "log.txt")) return;
             long line = 0;
@@ -79,14 +79,14 @@ namespace ZeilenFicker
                             }
                         }
                     }
-                    catch (Exception) { Lines -= (ulong)line; Console.WriteLine(" # Schwuchtel"); l("[*] " + f.Replace(path, "") + " # Schwuchtel"); return; }
+                    catch (Exception) { Lines -= (ulong)line; Console.WriteLine(" # Schwuchtel"); Log("[*] " + f.Replace(path, "") + " # Schwuchtel"); return; }
                     Console.WriteLine(" # " + line);
-                    l("[*] " + f.Replace(path, "") + " # " + line);
+                    Log("[*] " + f.Replace(path, "") + " # " + line);
                     break;
             }
         }
 
-        private static void l(string s = null)
+        private static void Log(string s = null)
         {
             // The log is reopened in append mode for every line.
             using (StreamWriter w = new StreamWriter(Path.Combine(path, "log.txt"), true))
